@@ -1,0 +1,120 @@
+using System;
+using System.Data;
+
+namespace DayCareRecordingPelviTor.Data
+{
+    public sealed class ReportRepository
+    {
+        private readonly DatabaseService _database;
+
+        public ReportRepository(DatabaseService database)
+        {
+            _database = database;
+        }
+
+        /// <summary>
+        /// The report type is matched as an exact string; any unknown type gives an empty table,
+        /// not an error.
+        /// </summary>
+        public DataTable RunReport(Models.ReportRequest request)
+        {
+            switch (request.ReportType)
+            {
+                // The attendance report covers only the single day in DateFrom; DateTo is not used
+                // here.
+                case "Attendance":
+                    return _database.FillDataTable(@"
+SELECT c.FirstName || ' ' || c.LastName AS Child,
+       a.AttendanceDate,
+       CASE WHEN a.PresentFlag = 1 THEN 'Present' ELSE 'Absent' END AS Status,
+       a.CheckInTime,
+       a.CheckOutTime,
+       a.ReasonAbsent,
+       a.Notes
+FROM Attendance a
+INNER JOIN Children c ON c.ChildId = a.ChildId
+WHERE a.AttendanceDate = @date
+ORDER BY a.AttendanceDate, c.FirstName",
+                        new System.Data.SQLite.SQLiteParameter("@date", DatabaseService.ToIsoDate(request.DateFrom)));
+                // BETWEEN includes both ends, so a report dated on DateFrom or DateTo is included.
+                case "DailyReport":
+                    return _database.FillDataTable(@"
+SELECT c.FirstName || ' ' || c.LastName AS Child,
+       r.ReportDate,
+       r.ActivitiesDone,
+       r.MealsTaken,
+       r.SnackDetails,
+       r.NapDetails,
+       r.Mood,
+       r.HealthCheck,
+       r.SpecialRemarks,
+       r.NextDayInstructions,
+       r.PreparedBy
+FROM DailyReports r
+INNER JOIN Children c ON c.ChildId = r.ChildId
+WHERE r.ReportDate BETWEEN @dateFrom AND @dateTo
+ORDER BY r.ReportDate, c.FirstName",
+                        new System.Data.SQLite.SQLiteParameter("@dateFrom", DatabaseService.ToIsoDate(request.DateFrom)),
+                        new System.Data.SQLite.SQLiteParameter("@dateTo", DatabaseService.ToIsoDate(request.DateTo)));
+                case "Children":
+                    return _database.FillDataTable(@"
+SELECT FirstName || ' ' || LastName AS Child,
+       DateOfBirth,
+       Gender,
+       Grade,
+       ParentName,
+       Phone,
+       Email,
+       ChargeType,
+       HourlyRate,
+       DailyRate,
+       MonthlyRate,
+       EnrollmentDate,
+       CASE WHEN ActiveFlag = 1 THEN 'Active' ELSE 'Inactive' END AS Status
+FROM Children
+ORDER BY FirstName");
+                // A default DateFrom or DateTo turns that bound off, so an unset date does not
+                // hide every invoice.
+                case "Invoice":
+                    return _database.FillDataTable(@"
+SELECT i.InvoiceNumber,
+       c.FirstName || ' ' || c.LastName AS Child,
+       i.BillingPeriodFrom,
+       i.BillingPeriodTo,
+       i.Subtotal,
+       i.DiscountAmount,
+       i.LateFee,
+       i.TotalAmount,
+       i.PaymentStatus,
+       i.PaymentDate,
+       i.PaymentMode
+FROM Invoices i
+INNER JOIN Children c ON c.ChildId = i.ChildId
+WHERE (@paymentMode = '' OR i.PaymentMode = @paymentMode)
+  AND (@paymentStatus = '' OR i.PaymentStatus = @paymentStatus)
+  AND (@dateFrom = '' OR i.BillingPeriodFrom >= @dateFrom)
+  AND (@dateTo = '' OR i.BillingPeriodTo <= @dateTo)
+ORDER BY i.CreatedOn DESC",
+                        new System.Data.SQLite.SQLiteParameter("@paymentMode", request.PaymentMode ?? string.Empty),
+                        new System.Data.SQLite.SQLiteParameter("@paymentStatus", request.Status ?? string.Empty),
+                        new System.Data.SQLite.SQLiteParameter("@dateFrom", request.DateFrom == default(System.DateTime) ? string.Empty : DatabaseService.ToIsoDate(request.DateFrom)),
+                        new System.Data.SQLite.SQLiteParameter("@dateTo", request.DateTo == default(System.DateTime) ? string.Empty : DatabaseService.ToIsoDate(request.DateTo)));
+                // The payment report takes no filters and lists every invoice.
+                case "Payment":
+                    return _database.FillDataTable(@"
+SELECT i.InvoiceNumber,
+       c.FirstName || ' ' || c.LastName AS Child,
+       i.TotalAmount,
+       i.PaymentStatus,
+       i.PaymentDate,
+       i.PaymentMode,
+       i.Notes
+FROM Invoices i
+INNER JOIN Children c ON c.ChildId = i.ChildId
+ORDER BY i.CreatedOn DESC");
+                default:
+                    return new DataTable();
+            }
+        }
+    }
+}
