@@ -87,8 +87,8 @@ ORDER BY c.FullName;";
                     new SQLiteParameter("@ChildId", record.ChildId),
                     new SQLiteParameter("@AttendanceDate", DatabaseService.ToIsoDate(record.AttendanceDate)),
                     new SQLiteParameter("@Status", record.Status),
-                    new SQLiteParameter("@CheckInTime", record.CheckInTime.HasValue ? (object)record.CheckInTime.Value.ToString(@"hh\:mm") : DBNull.Value),
-                    new SQLiteParameter("@CheckOutTime", record.CheckOutTime.HasValue ? (object)record.CheckOutTime.Value.ToString(@"hh\:mm") : DBNull.Value),
+                    new SQLiteParameter("@CheckInTime", record.CheckInTime.HasValue ? (object)record.CheckInTime.Value.ToString(@"HH\:mm") : DBNull.Value),
+                    new SQLiteParameter("@CheckOutTime", record.CheckOutTime.HasValue ? (object)record.CheckOutTime.Value.ToString(@"HH\:mm") : DBNull.Value),
                     new SQLiteParameter("@Notes", record.Notes ?? string.Empty),
                     new SQLiteParameter("@CreatedOn", DatabaseService.ToIsoDateTime(DateTime.Now)));
                 return;
@@ -104,8 +104,8 @@ ORDER BY c.FullName;";
                       Notes = @Notes
                   WHERE AttendanceRecordId = @AttendanceRecordId;",
                 new SQLiteParameter("@Status", record.Status),
-                new SQLiteParameter("@CheckInTime", record.CheckInTime.HasValue ? (object)record.CheckInTime.Value.ToString(@"hh\:mm") : DBNull.Value),
-                new SQLiteParameter("@CheckOutTime", record.CheckOutTime.HasValue ? (object)record.CheckOutTime.Value.ToString(@"hh\:mm") : DBNull.Value),
+                new SQLiteParameter("@CheckInTime", record.CheckInTime.HasValue ? (object)record.CheckInTime.Value.ToString(@"HH\:mm") : DBNull.Value),
+                new SQLiteParameter("@CheckOutTime", record.CheckOutTime.HasValue ? (object)record.CheckOutTime.Value.ToString(@"HH\:mm") : DBNull.Value),
                 new SQLiteParameter("@Notes", record.Notes ?? string.Empty),
                 new SQLiteParameter("@AttendanceRecordId", Convert.ToInt32(existingId)));
         }

@@ -92,14 +92,14 @@ ORDER BY c.ClassroomGroup, c.FullName;";
         }
 
         /// <summary>
-        /// Despite the parameter name, false returns only inactive children, not all of them.
+        /// True returns only active children; false returns all of them.
         /// </summary>
         public List<DayCareRecordingPelviTor.Models.ChildRecord> GetLookupChildren(bool activeOnly)
         {
             const string sql = @"
 SELECT ChildId, FullName, DateOfBirth, Allergies, ClassroomGroup, IsActive, CreatedOn, UpdatedOn
 FROM Children
-WHERE IsActive = @ActiveFlag
+WHERE (@ActiveFlag = 0 OR IsActive = 1)
 ORDER BY FullName;";
 
             var list = new List<DayCareRecordingPelviTor.Models.ChildRecord>();

@@ -22,14 +22,14 @@ namespace DayCareRecordingPelviTor.Data
         {
             var snapshot = new DashboardSnapshot
             {
-                TotalActiveChildren = Convert.ToInt32(_database.ExecuteScalar("SELECT COUNT(*) FROM Children WHERE ActiveFlag = 1")),
+                TotalActiveChildren = Convert.ToInt32(_database.ExecuteScalar("SELECT COUNT(*) FROM Children WHERE IsActive = 1")),
                 PresentToday = Convert.ToInt32(_database.ExecuteScalar(@"SELECT COUNT(*)
-                                                                FROM Attendance
-                                                                WHERE AttendanceDate = @date AND PresentFlag = 1",
+                                                                FROM AttendanceRecords
+                                                                WHERE AttendanceDate = @date AND Status = 'Present'",
                     new SQLiteParameter("@date", DatabaseService.ToIsoDate(date)))),
                 AbsentToday = Convert.ToInt32(_database.ExecuteScalar(@"SELECT COUNT(*)
-                                                               FROM Attendance
-                                                               WHERE AttendanceDate = @date AND PresentFlag = 0",
+                                                               FROM AttendanceRecords
+                                                               WHERE AttendanceDate = @date AND Status = 'Absent'",
                     new SQLiteParameter("@date", DatabaseService.ToIsoDate(date)))),
                 UnpaidInvoiceCount = Convert.ToInt32(_database.ExecuteScalar("SELECT COUNT(*) FROM Invoices WHERE PaymentStatus = 'Unpaid'")),
                 PaidInvoiceCount = Convert.ToInt32(_database.ExecuteScalar("SELECT COUNT(*) FROM Invoices WHERE PaymentStatus = 'Paid'"))

@@ -34,41 +34,60 @@ namespace DayCareRecordingPelviTor.Data
 PRAGMA foreign_keys = ON;
 CREATE TABLE IF NOT EXISTS Children (
     ChildId INTEGER PRIMARY KEY AUTOINCREMENT,
-    FirstName TEXT NOT NULL,
-    LastName TEXT NOT NULL,
+    FullName TEXT NOT NULL,
     DateOfBirth TEXT NOT NULL,
     Gender TEXT,
-    Grade TEXT,
+    ClassroomGroup TEXT,
     ParentName TEXT,
     Phone TEXT,
     Email TEXT,
     Address TEXT,
     EmergencyContact TEXT,
-    AllergyInfo TEXT,
+    Allergies TEXT,
     MedicalNotes TEXT,
-    ChargeType TEXT NOT NULL,
+    ChargeType TEXT,
     HourlyRate REAL NOT NULL DEFAULT 0,
     DailyRate REAL NOT NULL DEFAULT 0,
     MonthlyRate REAL NOT NULL DEFAULT 0,
-    EnrollmentDate TEXT NOT NULL,
-    ActiveFlag INTEGER NOT NULL DEFAULT 1,
+    EnrollmentDate TEXT,
+    IsActive INTEGER NOT NULL DEFAULT 1,
     PhotoPath TEXT,
     CreatedOn TEXT NOT NULL,
     UpdatedOn TEXT NOT NULL
 );
 
-CREATE TABLE IF NOT EXISTS Attendance (
-    AttendanceId INTEGER PRIMARY KEY AUTOINCREMENT,
+CREATE TABLE IF NOT EXISTS GuardianInfo (
+    GuardianId INTEGER PRIMARY KEY AUTOINCREMENT,
+    ChildId INTEGER NOT NULL,
+    GuardianName TEXT,
+    PhonePrimary TEXT,
+    PhoneAlternate TEXT,
+    Address TEXT,
+    Relationship TEXT,
+    FOREIGN KEY(ChildId) REFERENCES Children(ChildId) ON DELETE CASCADE
+);
+
+CREATE TABLE IF NOT EXISTS EmergencyContacts (
+    EmergencyContactId INTEGER PRIMARY KEY AUTOINCREMENT,
+    ChildId INTEGER NOT NULL,
+    ContactName TEXT,
+    Phone TEXT,
+    Relationship TEXT,
+    FOREIGN KEY(ChildId) REFERENCES Children(ChildId) ON DELETE CASCADE
+);
+
+CREATE TABLE IF NOT EXISTS AttendanceRecords (
+    AttendanceRecordId INTEGER PRIMARY KEY AUTOINCREMENT,
     ChildId INTEGER NOT NULL,
     AttendanceDate TEXT NOT NULL,
     CheckInTime TEXT,
     CheckOutTime TEXT,
-    PresentFlag INTEGER NOT NULL DEFAULT 0,
+    Status TEXT NOT NULL,
     ReasonAbsent TEXT,
     Notes TEXT,
     RecordedBy TEXT,
     CreatedOn TEXT NOT NULL,
-    UpdatedOn TEXT NOT NULL,
+    UpdatedOn TEXT,
     FOREIGN KEY(ChildId) REFERENCES Children(ChildId) ON DELETE CASCADE,
     UNIQUE(ChildId, AttendanceDate)
 );
@@ -90,6 +109,15 @@ CREATE TABLE IF NOT EXISTS DailyReports (
     UpdatedOn TEXT NOT NULL,
     FOREIGN KEY(ChildId) REFERENCES Children(ChildId) ON DELETE CASCADE,
     UNIQUE(ChildId, ReportDate)
+);
+
+CREATE TABLE IF NOT EXISTS DailyNotes (
+    DailyNoteId INTEGER PRIMARY KEY AUTOINCREMENT,
+    ChildId INTEGER NOT NULL,
+    NoteDate TEXT NOT NULL,
+    NoteText TEXT NOT NULL,
+    CreatedOn TEXT NOT NULL,
+    FOREIGN KEY(ChildId) REFERENCES Children(ChildId) ON DELETE CASCADE
 );
 
 CREATE TABLE IF NOT EXISTS Invoices (
@@ -132,8 +160,8 @@ CREATE TABLE IF NOT EXISTS ActivityLog (
     Message TEXT NOT NULL
 );
 
-CREATE INDEX IF NOT EXISTS IX_Children_Name ON Children(FirstName, LastName);
-CREATE INDEX IF NOT EXISTS IX_Attendance_Date ON Attendance(AttendanceDate);
+CREATE INDEX IF NOT EXISTS IX_Children_Name ON Children(FullName);
+CREATE INDEX IF NOT EXISTS IX_Attendance_Date ON AttendanceRecords(AttendanceDate);
 CREATE INDEX IF NOT EXISTS IX_DailyReports_Date ON DailyReports(ReportDate);
 CREATE INDEX IF NOT EXISTS IX_Invoices_Period ON Invoices(BillingPeriodFrom, BillingPeriodTo);
 ");

@@ -39,7 +39,7 @@ namespace DayCareRecordingPelviTor.Data
         {
             var rows = new List<InvoiceListRow>();
             const string sql = @"
-SELECT i.InvoiceId, i.InvoiceNumber, c.FirstName || ' ' || c.LastName AS ChildName,
+SELECT i.InvoiceId, i.InvoiceNumber, c.FullName AS ChildName,
        i.BillingPeriodFrom, i.BillingPeriodTo, i.TotalAmount, i.PaymentStatus, i.PaymentDate, i.PaymentMode, i.CreatedOn
 FROM Invoices i
 INNER JOIN Children c ON c.ChildId = i.ChildId
@@ -257,10 +257,11 @@ WHERE InvoiceId = @invoiceId",
         {
             var rows = new List<PaymentHistoryItem>();
             const string sql = @"
-SELECT i.InvoiceId, i.InvoiceNumber, c.FirstName || ' ' || c.LastName AS ChildName,
+SELECT i.InvoiceId, i.InvoiceNumber, c.FullName AS ChildName, g.GuardianName AS ParentName,
        i.TotalAmount, i.PaymentStatus, i.PaymentDate, i.PaymentMode, i.CreatedOn
 FROM Invoices i
 INNER JOIN Children c ON c.ChildId = i.ChildId
+LEFT JOIN GuardianInfo g ON g.ChildId = c.ChildId
 WHERE (@childId IS NULL OR i.ChildId = @childId)
   AND (@paymentMode = '' OR i.PaymentMode = @paymentMode)
   AND (@paymentStatus = '' OR i.PaymentStatus = @paymentStatus)
@@ -286,6 +287,7 @@ ORDER BY i.CreatedOn DESC";
                             InvoiceId = Convert.ToInt32(reader["InvoiceId"]),
                             InvoiceNumber = Convert.ToString(reader["InvoiceNumber"]),
                             ChildName = Convert.ToString(reader["ChildName"]),
+                            ParentName = Convert.ToString(reader["ParentName"]),
                             TotalAmount = Convert.ToDecimal(reader["TotalAmount"]),
                             PaymentStatus = Convert.ToString(reader["PaymentStatus"]),
                             PaymentDate = reader["PaymentDate"] == DBNull.Value

@@ -24,61 +24,48 @@ namespace DayCareRecordingPelviTor.Data
                 // here.
                 case "Attendance":
                     return _database.FillDataTable(@"
-SELECT c.FirstName || ' ' || c.LastName AS Child,
+SELECT c.FullName AS Child,
        a.AttendanceDate,
-       CASE WHEN a.PresentFlag = 1 THEN 'Present' ELSE 'Absent' END AS Status,
+       a.Status,
        a.CheckInTime,
        a.CheckOutTime,
        a.ReasonAbsent,
        a.Notes
-FROM Attendance a
+FROM AttendanceRecords a
 INNER JOIN Children c ON c.ChildId = a.ChildId
 WHERE a.AttendanceDate = @date
-ORDER BY a.AttendanceDate, c.FirstName",
+ORDER BY a.AttendanceDate, c.FullName",
                         new System.Data.SQLite.SQLiteParameter("@date", DatabaseService.ToIsoDate(request.DateFrom)));
                 // BETWEEN includes both ends, so a report dated on DateFrom or DateTo is included.
                 case "DailyReport":
                     return _database.FillDataTable(@"
-SELECT c.FirstName || ' ' || c.LastName AS Child,
-       r.ReportDate,
-       r.ActivitiesDone,
-       r.MealsTaken,
-       r.SnackDetails,
-       r.NapDetails,
-       r.Mood,
-       r.HealthCheck,
-       r.SpecialRemarks,
-       r.NextDayInstructions,
-       r.PreparedBy
-FROM DailyReports r
+SELECT c.FullName AS Child,
+       r.NoteDate,
+       r.NoteText
+FROM DailyNotes r
 INNER JOIN Children c ON c.ChildId = r.ChildId
-WHERE r.ReportDate BETWEEN @dateFrom AND @dateTo
-ORDER BY r.ReportDate, c.FirstName",
+WHERE r.NoteDate BETWEEN @dateFrom AND @dateTo
+ORDER BY r.NoteDate, c.FullName",
                         new System.Data.SQLite.SQLiteParameter("@dateFrom", DatabaseService.ToIsoDate(request.DateFrom)),
                         new System.Data.SQLite.SQLiteParameter("@dateTo", DatabaseService.ToIsoDate(request.DateTo)));
                 case "Children":
                     return _database.FillDataTable(@"
-SELECT FirstName || ' ' || LastName AS Child,
-       DateOfBirth,
-       Gender,
-       Grade,
-       ParentName,
-       Phone,
-       Email,
-       ChargeType,
-       HourlyRate,
-       DailyRate,
-       MonthlyRate,
-       EnrollmentDate,
-       CASE WHEN ActiveFlag = 1 THEN 'Active' ELSE 'Inactive' END AS Status
-FROM Children
-ORDER BY FirstName");
+SELECT c.FullName AS Child,
+       c.DateOfBirth,
+       c.ClassroomGroup,
+       c.Allergies,
+       g.GuardianName,
+       g.PhonePrimary,
+       CASE WHEN c.IsActive = 1 THEN 'Active' ELSE 'Inactive' END AS Status
+FROM Children c
+LEFT JOIN GuardianInfo g ON g.ChildId = c.ChildId
+ORDER BY c.FullName");
                 // A default DateFrom or DateTo turns that bound off, so an unset date does not
                 // hide every invoice.
                 case "Invoice":
                     return _database.FillDataTable(@"
 SELECT i.InvoiceNumber,
-       c.FirstName || ' ' || c.LastName AS Child,
+       c.FullName AS Child,
        i.BillingPeriodFrom,
        i.BillingPeriodTo,
        i.Subtotal,
@@ -103,7 +90,7 @@ ORDER BY i.CreatedOn DESC",
                 case "Payment":
                     return _database.FillDataTable(@"
 SELECT i.InvoiceNumber,
-       c.FirstName || ' ' || c.LastName AS Child,
+       c.FullName AS Child,
        i.TotalAmount,
        i.PaymentStatus,
        i.PaymentDate,

@@ -26,7 +26,10 @@ namespace DayCareRecordingPelviTor.Data
                 { "Currency", "GBP" },
                 { "CurrencySymbol", "£" },
                 { "LogoPath", string.Empty },
-                { "ReceiptTemplate", "Thank you for choosing our child day care service." }
+                { "ReceiptTemplate", "Thank you for choosing our child day care service." },
+                { "Email", string.Empty },
+                { "PaymentNotes", string.Empty },
+                { "LicenseNotes", string.Empty }
             };
 
             foreach (var item in defaults)

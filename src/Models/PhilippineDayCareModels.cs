@@ -11,6 +11,7 @@ namespace DayCareRecordingPelviTor.Models
         public int InvoiceId { get; set; }
         public string InvoiceNumber { get; set; }
         public string ChildName { get; set; }
+        public string ParentName { get; set; }
         public decimal TotalAmount { get; set; }
         public string PaymentStatus { get; set; }
         public DateTime? PaymentDate { get; set; }

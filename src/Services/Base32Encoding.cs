@@ -15,7 +15,7 @@ namespace DayCareRecordingPelviTor.Services
 
             // Every 5 input bytes give 8 output characters, so 32 bytes reserve 56 characters.
             var output = new StringBuilder((int)System.Math.Ceiling(data.Length / 5.0) * 8);
-            byte current = data[0];
+            int current = data[0];
             int index = 1;
             int bitsRemaining = 8;
 
@@ -25,9 +25,9 @@ namespace DayCareRecordingPelviTor.Services
                 {
                     if (index < data.Length)
                     {
-                        // The shift runs in int before the cast to byte, so only the low byte
-                        // survives as 'current'.
-                        current = (byte)((current << 8) | (data[index++] & 0xFF));
+                        // The buffer is an int, so the bits left from the previous byte stay
+                        // above the new one; bits above those are never read.
+                        current = (current << 8) | (data[index++] & 0xFF);
                         bitsRemaining += 8;
                     }
                     else

@@ -19,8 +19,8 @@ namespace DayCareRecordingPelviTor.Services
         }
 
         /// <summary>
-        /// Runs only when no child exists at all. Passing false to the lookup presumably includes
-        /// inactive children, so archived records also block seeding.
+        /// Runs only when no child exists at all. Passing false to the lookup includes inactive
+        /// children, so archived records also block seeding.
         /// </summary>
         public void SeedIfEmpty()
         {

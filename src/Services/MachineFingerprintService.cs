@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Management;
+using DayCareRecordingPelviTor.Models;
 using Microsoft.Win32;
 
 namespace DayCareRecordingPelviTor.Services

@@ -42,7 +42,7 @@ namespace DayCareRecordingPelviTor.Forms.Screens
                 "DayCare Recording PelviTor" + Environment.NewLine +
                 "Version: " + AppVersionService.GetCurrentVersion() + Environment.NewLine +
                 "Mode: Local single-install desktop app" + Environment.NewLine +
-                "Database: " + Environment.NewLine +
+                "Database: " + AppPaths.DatabasePath + Environment.NewLine +
                 "Receipt Cache: " + Environment.NewLine +
                 "License: " + (status.IsLicensed ? "Active" : "Fresh/Read-Only") + Environment.NewLine +
                 "Backup: Use Settings/Database to create a ZIP backup of the database and receipt images.";

@@ -71,7 +71,7 @@ namespace DayCareRecordingPelviTor.Forms.Screens
                 ScrollBars = ScrollBars.Both
             };
             _grid.Columns.Add(new DataGridViewTextBoxColumn { HeaderText = "Child", Width = 180, DataPropertyName = "ChildName" });
-            _grid.Columns.Add(new DataGridViewTextBoxColumn { HeaderText = "Center", Width = 120, DataPropertyName = "CenterName" });
+            _grid.Columns.Add(new DataGridViewTextBoxColumn { HeaderText = "Center", Width = 120, DataPropertyName = nameof(AttendanceGridRow.ClassroomGroup) });
             _grid.Columns.Add(new DataGridViewTextBoxColumn { HeaderText = "Status", Width = 90, DataPropertyName = "Status" });
             _grid.Columns.Add(new DataGridViewTextBoxColumn { HeaderText = "Check In", Width = 90, DataPropertyName = "CheckInTime" });
             _grid.Columns.Add(new DataGridViewTextBoxColumn { HeaderText = "Check Out", Width = 90, DataPropertyName = "CheckOutTime" });
@@ -131,7 +131,7 @@ namespace DayCareRecordingPelviTor.Forms.Screens
             _refreshBanner();
             var children = _services.Children.GetLookupChildren(true);
             _childCombo.DataSource = children;
-            _childCombo.DisplayMember = "Name";
+            _childCombo.DisplayMember = nameof(ChildRecord.FullName);
             _childCombo.ValueMember = "ChildId";
             // Rebinding replaces the row list, which raises SelectionChanged and reloads the
             // editor from the first row of the new date.

@@ -75,11 +75,11 @@ public sealed class BillingScreen : UserControl, IRefreshableScreen
         };
         _grid.Columns.Add(new DataGridViewTextBoxColumn { HeaderText = AppStrings.B_09(), DataPropertyName = nameof(InvoiceListRow.InvoiceNumber) });
         _grid.Columns.Add(new DataGridViewTextBoxColumn { HeaderText = AppStrings.Col_Child, DataPropertyName = nameof(InvoiceListRow.ChildName) });
-        _grid.Columns.Add(new DataGridViewTextBoxColumn { HeaderText = AppStrings.Form_Created, DataPropertyName = nameof(InvoiceListRow.InvoiceDate) });
-        _grid.Columns.Add(new DataGridViewTextBoxColumn { HeaderText = AppStrings.B_10(), DataPropertyName = nameof(InvoiceListRow.DueDate) });
+        _grid.Columns.Add(new DataGridViewTextBoxColumn { HeaderText = AppStrings.Form_Created, DataPropertyName = nameof(InvoiceListRow.CreatedOn) });
+        _grid.Columns.Add(new DataGridViewTextBoxColumn { HeaderText = AppStrings.B_10(), DataPropertyName = nameof(InvoiceListRow.BillingPeriodTo) });
         _grid.Columns.Add(new DataGridViewTextBoxColumn { HeaderText = AppStrings.B_11(), DataPropertyName = nameof(InvoiceListRow.TotalAmount) });
         _grid.Columns.Add(new DataGridViewTextBoxColumn { HeaderText = AppStrings.AdminLbl_Status, DataPropertyName = nameof(InvoiceListRow.PaymentStatus) });
-        _grid.Columns.Add(new DataGridViewTextBoxColumn { HeaderText = AppStrings.B_12(), DataPropertyName = nameof(InvoiceListRow.PaymentReference) });
+        _grid.Columns.Add(new DataGridViewTextBoxColumn { HeaderText = AppStrings.B_12(), DataPropertyName = nameof(InvoiceListRow.PaymentDate) });
         _grid.Columns.Add(new DataGridViewTextBoxColumn { HeaderText = AppStrings.B_16(), DataPropertyName = nameof(InvoiceListRow.PaymentMode) });
 
         Controls.Add(_grid);

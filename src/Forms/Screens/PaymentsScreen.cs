@@ -92,12 +92,13 @@ namespace DayCareRecordingPelviTor.Forms.Screens
                 _childComboBox.SelectedValue = selectedChildId;
             }
 
-            // With no selection, 0 is used, which means all children.
+            // With no selection, 0 is used, which means all children. "All" (index 0) and no
+            // selection switch the status and mode filters off.
             var childId = Convert.ToInt32(_childComboBox.SelectedValue ?? 0);
             var rows = _services.Invoices.GetPaymentHistory(
                 childId == 0 ? (int?)null : childId,
-                Convert.ToString(_statusComboBox.SelectedItem ?? string.Empty),
-                Convert.ToString(_modeComboBox.SelectedItem ?? string.Empty),
+                _modeComboBox.SelectedIndex > 0 ? Convert.ToString(_modeComboBox.SelectedItem) : string.Empty,
+                _statusComboBox.SelectedIndex > 0 ? Convert.ToString(_statusComboBox.SelectedItem) : string.Empty,
                 _dateCheckBox.Checked ? _fromPicker.Value.Date : (DateTime?)null,
                 _dateCheckBox.Checked ? _toPicker.Value.Date : (DateTime?)null);
             _grid.DataSource = new System.ComponentModel.BindingList<Models.PaymentHistoryItem>(rows);

@@ -31,8 +31,8 @@ namespace DayCareRecordingPelviTor.Forms.Screens
             var filterPanel = new FlowLayoutPanel { Dock = DockStyle.Top, Height = 48, AutoScroll = true };
             _reportTypeComboBox = new ComboBox { Width = 200, DropDownStyle = ComboBoxStyle.DropDownList };
             // These display strings are also passed as ReportType and used as the print and PDF
-            // title, so renaming one changes what RunReport receives.
-            _reportTypeComboBox.Items.AddRange(new object[] { "Attendance summary", "Outstanding invoices", "Collected payments", "Childcare services claim report", "Full backup export" });
+            // title, so each must be a type that RunReport knows.
+            _reportTypeComboBox.Items.AddRange(new object[] { "Attendance", "DailyReport", "Children", "Invoice", "Payment" });
             _reportTypeComboBox.SelectedIndex = 0;
             _childComboBox = new ComboBox { Width = 180, DropDownStyle = ComboBoxStyle.DropDownList };
             _statusComboBox = new ComboBox { Width = 130, DropDownStyle = ComboBoxStyle.DropDownList };
@@ -67,14 +67,15 @@ namespace DayCareRecordingPelviTor.Forms.Screens
         }
         private void RunSelectedReport()
         {
-            // Id 0 is the inserted "All Children" entry and turns into a null child filter.
+            // Id 0 is the inserted "All Children" entry and turns into a null child filter; "All"
+            // (index 0) and no selection switch the status and mode filters off.
             var childId = Convert.ToInt32(_childComboBox.SelectedValue ?? 0);
             _dataTable = _services.Reports.RunReport(new ReportRequest
             {
                 ReportType = Convert.ToString(_reportTypeComboBox.SelectedItem),
                 ChildId = childId == 0 ? (int?)null : childId,
-                Status = Convert.ToString(_statusComboBox.SelectedItem ?? string.Empty),
-                PaymentMode = Convert.ToString(_paymentModeComboBox.SelectedItem ?? string.Empty),
+                Status = _statusComboBox.SelectedIndex > 0 ? Convert.ToString(_statusComboBox.SelectedItem) : string.Empty,
+                PaymentMode = _paymentModeComboBox.SelectedIndex > 0 ? Convert.ToString(_paymentModeComboBox.SelectedItem) : string.Empty,
                 DateFrom = _fromDatePicker.Value.Date,
                 DateTo = _toDatePicker.Value.Date
             });
