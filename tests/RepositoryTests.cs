@@ -147,6 +147,26 @@ namespace DayCareRecordingPelviTor.Tests
         }
 
         [Fact]
+        public void Dashboard_recent_activity_lists_saved_child_attendance_invoice_and_payment_newest_first()
+        {
+            var day = new DateTime(2026, 3, 9);
+            var ava = SaveChild("Ava Reyes", "Maria Reyes").Child.ChildId;
+            _services.Attendance.SaveAttendance(new AttendanceRecordModel { ChildId = ava, AttendanceDate = day, Status = "Present" });
+            var invoice = SaveInvoice(ava, day, day, "Unpaid", "Cash", 20m);
+            _services.Invoices.UpdatePayment(invoice.InvoiceId, "Paid", day, "Cash");
+
+            var activity = _services.Dashboard.GetSnapshot(day).RecentActivity;
+
+            Assert.Equal(new[]
+            {
+                "Payment updated: invoice " + invoice.InvoiceId + " Paid",
+                "Invoice saved: INV-000001 (Unpaid)",
+                "Attendance saved: Present on 2026-03-09",
+                "Child saved: Ava Reyes"
+            }, activity);
+        }
+
+        [Fact]
         public void Each_report_type_returns_the_stored_rows()
         {
             var day = new DateTime(2026, 3, 9);
@@ -168,6 +188,34 @@ namespace DayCareRecordingPelviTor.Tests
             Assert.Equal(20.0, Assert.Single(Run("Invoice").Rows.Cast<System.Data.DataRow>())["TotalAmount"]);
             Assert.Empty(Run("Invoice", status: "Paid").Rows);
             Assert.Equal(2, Run("Payment").Rows.Count);
+        }
+
+        [Fact]
+        public void Reports_narrow_to_one_child_and_the_payment_report_honours_status_and_mode()
+        {
+            var day = new DateTime(2026, 3, 9);
+            var ava = SaveChild("Ava Reyes", "Maria Reyes").Child.ChildId;
+            var ben = SaveChild("Ben Cruz", "Jose Cruz").Child.ChildId;
+            foreach (var child in new[] { ava, ben })
+            {
+                _services.Attendance.SaveAttendance(new AttendanceRecordModel { ChildId = child, AttendanceDate = day, Status = "Present" });
+                _services.Attendance.SaveDailyNote(new DailyNoteRecord { ChildId = child, NoteDate = day, NoteText = "Painted" });
+            }
+            SaveInvoice(ava, day, day, "Paid", "Cash", 20m);
+            SaveInvoice(ben, day, day, "Unpaid", "Online", 30m);
+
+            string Children(string type, int? childId, string status = "", string mode = "") => string.Join(",", _services.Reports.RunReport(
+                    new ReportRequest { ReportType = type, DateFrom = day, DateTo = day, ChildId = childId, Status = status, PaymentMode = mode })
+                .Rows.Cast<System.Data.DataRow>().Select(r => r["Child"]));
+
+            Assert.All(new[] { "Attendance", "DailyReport", "Invoice", "Payment" }, type =>
+            {
+                Assert.Equal("Ben Cruz", Children(type, ben));
+                Assert.Equal(2, Children(type, null).Split(',').Length);
+            });
+            Assert.Equal("Ava Reyes", Children("Payment", null, status: "Paid"));
+            Assert.Equal("Ben Cruz", Children("Payment", null, mode: "Online"));
+            Assert.Equal(string.Empty, Children("Payment", ava, mode: "Online"));
         }
 
         [Fact]

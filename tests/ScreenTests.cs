@@ -51,6 +51,27 @@ namespace DayCareRecordingPelviTor.Tests
         }
 
         [Fact]
+        public void Children_screen_status_filter_lists_all_then_active_then_inactive()
+        {
+            var noah = _services.Children.GetChildren("Noah", null)[0];
+            noah.Child.IsActive = false;
+            _services.Children.Save(noah);
+            var screen = Show(new ChildrenScreen(_services, () => { }));
+            var filter = Field<ComboBox>(screen, "_filter");
+            var grid = Field<DataGridView>(screen, "_grid");
+
+            var listed = new List<string>();
+            for (var index = 0; index < 3; index++)
+            {
+                filter.SelectedIndex = index;
+                screen.RefreshData();
+                listed.Add(string.Join(",", grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells[0].FormattedValue)));
+            }
+
+            Assert.Equal(new[] { "Noah Patel,Ava Thompson", "Ava Thompson", "Noah Patel" }, listed);
+        }
+
+        [Fact]
         public void Reports_screen_runs_every_report_type_it_offers_with_All_filters()
         {
             var ava = _services.Children.GetLookupChildren(true)[0].ChildId;

@@ -78,6 +78,10 @@ namespace DayCareRecordingPelviTor.Tests
             Assert.Contains("(Reyes, Ava | said \"hi\" | ) Tj", text);
             Assert.Contains("(Ben \\(Cruz\\) | line1) Tj", text);
             Assert.EndsWith("%%EOF", text);
+            var start = System.Text.RegularExpressions.Regex.Match(text, @"(\d+) (\d+) Td");
+            var box = System.Text.RegularExpressions.Regex.Match(text, @"/MediaBox \[0 0 (\d+) (\d+)\]");
+            Assert.InRange(int.Parse(start.Groups[1].Value), 0, int.Parse(box.Groups[1].Value));
+            Assert.InRange(int.Parse(start.Groups[2].Value), 0, int.Parse(box.Groups[2].Value) - 10);
             Assert.DoesNotContain("TRIAL VERSION", File.ReadAllText(plain, Encoding.ASCII));
         }
     }

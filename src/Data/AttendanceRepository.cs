@@ -91,6 +91,7 @@ ORDER BY c.FullName;";
                     new SQLiteParameter("@CheckOutTime", record.CheckOutTime.HasValue ? (object)record.CheckOutTime.Value.ToString(@"HH\:mm") : DBNull.Value),
                     new SQLiteParameter("@Notes", record.Notes ?? string.Empty),
                     new SQLiteParameter("@CreatedOn", DatabaseService.ToIsoDateTime(DateTime.Now)));
+                _database.LogActivity("Attendance", record.ChildId, "Attendance saved: " + record.Status + " on " + DatabaseService.ToIsoDate(record.AttendanceDate));
                 return;
             }
 
@@ -108,6 +109,7 @@ ORDER BY c.FullName;";
                 new SQLiteParameter("@CheckOutTime", record.CheckOutTime.HasValue ? (object)record.CheckOutTime.Value.ToString(@"HH\:mm") : DBNull.Value),
                 new SQLiteParameter("@Notes", record.Notes ?? string.Empty),
                 new SQLiteParameter("@AttendanceRecordId", Convert.ToInt32(existingId)));
+            _database.LogActivity("Attendance", record.ChildId, "Attendance saved: " + record.Status + " on " + DatabaseService.ToIsoDate(record.AttendanceDate));
         }
 
         /// <summary>

@@ -200,6 +200,8 @@ WHERE ChildId = @ChildId;";
                 // Without this commit, disposing the transaction rolls back every change above.
                 transaction.Commit();
             }
+
+            _database.LogActivity("Child", profile.Child.ChildId, "Child saved: " + profile.Child.FullName);
         }
 
         /// <summary>

@@ -195,6 +195,19 @@ CREATE INDEX IF NOT EXISTS IX_Invoices_Period ON Invoices(BillingPeriodFrom, Bil
             }
         }
 
+        /// <summary>
+        /// Adds one ActivityLog row, which the dashboard lists among the newest activity.
+        /// </summary>
+        public void LogActivity(string activityType, int referenceId, string message)
+        {
+            ExecuteNonQuery(@"INSERT INTO ActivityLog (ActivityDate, ActivityType, ReferenceId, Message)
+VALUES (@activityDate, @activityType, @referenceId, @message);",
+                new SQLiteParameter("@activityDate", ToIsoDateTime(DateTime.Now)),
+                new SQLiteParameter("@activityType", activityType),
+                new SQLiteParameter("@referenceId", referenceId),
+                new SQLiteParameter("@message", message));
+        }
+
         public object ExecuteScalar(string sql, params SQLiteParameter[] parameters)
         {
             using (var connection = OpenConnection())

@@ -230,6 +230,8 @@ VALUES(@invoiceId, @description, @amount)", connection, transaction))
 
                 transaction.Commit();
             }
+
+            _database.LogActivity("Invoice", invoice.InvoiceId, "Invoice saved: " + invoice.InvoiceNumber + " (" + invoice.PaymentStatus + ")");
         }
 
         /// <summary>
@@ -247,6 +249,7 @@ WHERE InvoiceId = @invoiceId",
                 new SQLiteParameter("@paymentMode", paymentMode ?? string.Empty),
                 new SQLiteParameter("@updatedOn", DatabaseService.ToIsoDateTime(DateTime.Now)),
                 new SQLiteParameter("@invoiceId", invoiceId));
+            _database.LogActivity("Payment", invoiceId, "Payment updated: invoice " + invoiceId + " " + status);
         }
 
         /// <summary>

@@ -34,8 +34,10 @@ SELECT c.FullName AS Child,
 FROM AttendanceRecords a
 INNER JOIN Children c ON c.ChildId = a.ChildId
 WHERE a.AttendanceDate = @date
+  AND (@childId IS NULL OR a.ChildId = @childId)
 ORDER BY a.AttendanceDate, c.FullName",
-                        new System.Data.SQLite.SQLiteParameter("@date", DatabaseService.ToIsoDate(request.DateFrom)));
+                        new System.Data.SQLite.SQLiteParameter("@date", DatabaseService.ToIsoDate(request.DateFrom)),
+                        new System.Data.SQLite.SQLiteParameter("@childId", (object)request.ChildId ?? DBNull.Value));
                 // BETWEEN includes both ends, so a report dated on DateFrom or DateTo is included.
                 case "DailyReport":
                     return _database.FillDataTable(@"
@@ -45,9 +47,11 @@ SELECT c.FullName AS Child,
 FROM DailyNotes r
 INNER JOIN Children c ON c.ChildId = r.ChildId
 WHERE r.NoteDate BETWEEN @dateFrom AND @dateTo
+  AND (@childId IS NULL OR r.ChildId = @childId)
 ORDER BY r.NoteDate, c.FullName",
                         new System.Data.SQLite.SQLiteParameter("@dateFrom", DatabaseService.ToIsoDate(request.DateFrom)),
-                        new System.Data.SQLite.SQLiteParameter("@dateTo", DatabaseService.ToIsoDate(request.DateTo)));
+                        new System.Data.SQLite.SQLiteParameter("@dateTo", DatabaseService.ToIsoDate(request.DateTo)),
+                        new System.Data.SQLite.SQLiteParameter("@childId", (object)request.ChildId ?? DBNull.Value));
                 case "Children":
                     return _database.FillDataTable(@"
 SELECT c.FullName AS Child,
@@ -81,12 +85,14 @@ WHERE (@paymentMode = '' OR i.PaymentMode = @paymentMode)
   AND (@paymentStatus = '' OR i.PaymentStatus = @paymentStatus)
   AND (@dateFrom = '' OR i.BillingPeriodFrom >= @dateFrom)
   AND (@dateTo = '' OR i.BillingPeriodTo <= @dateTo)
+  AND (@childId IS NULL OR i.ChildId = @childId)
 ORDER BY i.CreatedOn DESC",
                         new System.Data.SQLite.SQLiteParameter("@paymentMode", request.PaymentMode ?? string.Empty),
                         new System.Data.SQLite.SQLiteParameter("@paymentStatus", request.Status ?? string.Empty),
                         new System.Data.SQLite.SQLiteParameter("@dateFrom", request.DateFrom == default(System.DateTime) ? string.Empty : DatabaseService.ToIsoDate(request.DateFrom)),
-                        new System.Data.SQLite.SQLiteParameter("@dateTo", request.DateTo == default(System.DateTime) ? string.Empty : DatabaseService.ToIsoDate(request.DateTo)));
-                // The payment report takes no filters and lists every invoice.
+                        new System.Data.SQLite.SQLiteParameter("@dateTo", request.DateTo == default(System.DateTime) ? string.Empty : DatabaseService.ToIsoDate(request.DateTo)),
+                        new System.Data.SQLite.SQLiteParameter("@childId", (object)request.ChildId ?? DBNull.Value));
+                // The payment report takes the child, status and mode filters, not the dates.
                 case "Payment":
                     return _database.FillDataTable(@"
 SELECT i.InvoiceNumber,
@@ -98,7 +104,13 @@ SELECT i.InvoiceNumber,
        i.Notes
 FROM Invoices i
 INNER JOIN Children c ON c.ChildId = i.ChildId
-ORDER BY i.CreatedOn DESC");
+WHERE (@paymentMode = '' OR i.PaymentMode = @paymentMode)
+  AND (@paymentStatus = '' OR i.PaymentStatus = @paymentStatus)
+  AND (@childId IS NULL OR i.ChildId = @childId)
+ORDER BY i.CreatedOn DESC",
+                        new System.Data.SQLite.SQLiteParameter("@paymentMode", request.PaymentMode ?? string.Empty),
+                        new System.Data.SQLite.SQLiteParameter("@paymentStatus", request.Status ?? string.Empty),
+                        new System.Data.SQLite.SQLiteParameter("@childId", (object)request.ChildId ?? DBNull.Value));
                 default:
                     return new DataTable();
             }

@@ -47,7 +47,7 @@ namespace DayCareRecordingPelviTor.Services
             // Backslashes are escaped first so the escapes added for parentheses are not doubled.
             // Each line becomes a Tj operation, with T* moving to the next line at 12pt spacing.
             string escaped = body.Replace("\\", "\\\\").Replace("(", "\\(").Replace(")", "\\)").Replace("\r", string.Empty);
-            string stream = "BT\n/F1 10 Tf\n40 800 Td\n12 TL\n(" + escaped.Replace("\n", ") Tj\nT*\n(") + ") Tj\nET";
+            string stream = "BT\n/F1 10 Tf\n40 760 Td\n12 TL\n(" + escaped.Replace("\n", ") Tj\nT*\n(") + ") Tj\nET";
             // ASCII encoding turns non-ASCII characters into '?', and the /Length value must count
             // these bytes.
             byte[] streamBytes = Encoding.ASCII.GetBytes(stream);

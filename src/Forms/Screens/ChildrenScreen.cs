@@ -84,9 +84,9 @@ public sealed class ChildrenScreen : UserControl, IRefreshableScreen
     public void RefreshData()
     {
         _refreshBanner();
-        // Index 0 maps to true, 1 to false and 2 to null, so the first filter entry shows only
-        // active records. The order of the filter items must stay aligned with these indexes.
-        bool? active = _filter.SelectedIndex == 0 ? true : _filter.SelectedIndex == 1 ? false : null;
+        // Index 0 (All) maps to null, 1 to true and 2 to false. The order of the filter items
+        // must stay aligned with these indexes.
+        bool? active = _filter.SelectedIndex == 1 ? true : _filter.SelectedIndex == 2 ? false : null;
         // The search text is trimmed, so whitespace-only input is passed as an empty string.
         var profiles = _services.Children.GetChildren(_search.Text.Trim(), active)
             .Select(p => new ChildGridRow(p))
