@@ -17,7 +17,7 @@ namespace DayCareRecordingPelviTor.Services
 
             if (includeTrialWatermark)
             {
-                text.AppendLine("TRIAL VERSION");
+                text.AppendLine(ProductIdentity.TrialWatermark);
                 text.AppendLine();
             }
 

@@ -3,7 +3,7 @@ namespace DayCareRecordingPelviTor.Services
     public static class ProductIdentity
     {
         /// <summary>
-        /// The same mark that PdfExportService writes on trial output.
+        /// The mark that PdfExportService and PrintService write on trial output.
         /// </summary>
         public const string TrialWatermark = "TRIAL VERSION";
     }
