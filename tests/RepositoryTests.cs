@@ -68,6 +68,25 @@ namespace DayCareRecordingPelviTor.Tests
         }
 
         [Fact]
+        public void Deleting_a_child_on_a_new_connection_cascades_to_its_rows_and_invoice_items()
+        {
+            var day = new DateTime(2026, 3, 9);
+            var ava = SaveChild("Ava Reyes", "Maria Reyes").Child.ChildId;
+            var ben = SaveChild("Ben Cruz", "Jose Cruz").Child.ChildId;
+            foreach (var child in new[] { ava, ben })
+            {
+                _services.Attendance.SaveAttendance(new AttendanceRecordModel { ChildId = child, AttendanceDate = day, Status = "Present" });
+                _services.Attendance.SaveDailyNote(new DailyNoteRecord { ChildId = child, NoteDate = day, NoteText = "Painted" });
+                SaveInvoice(child, day, day, "Unpaid", "Cash", 20m);
+            }
+
+            _services.Database.ExecuteNonQuery("DELETE FROM Children WHERE ChildId = @childId", new System.Data.SQLite.SQLiteParameter("@childId", ava));
+
+            var tables = new[] { "GuardianInfo", "EmergencyContacts", "AttendanceRecords", "DailyNotes", "Invoices", "InvoiceItems" };
+            Assert.All(tables, table => Assert.Equal(1L, _services.Database.ExecuteScalar("SELECT COUNT(*) FROM " + table)));
+        }
+
+        [Fact]
         public void Attendance_day_is_saved_and_read_back_as_roster_and_summary_and_notes_list_newest_first()
         {
             var day = new DateTime(2026, 3, 9);

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using DayCareRecordingPelviTor.Data;
+using DayCareRecordingPelviTor.Forms;
 using DayCareRecordingPelviTor.Forms.Screens;
 using DayCareRecordingPelviTor.Models;
 using Xunit;
@@ -48,6 +49,24 @@ namespace DayCareRecordingPelviTor.Tests
             Assert.Equal(new[] { "Ava Thompson", "Noah Patel" }, combo.Items.Cast<object>().Select(combo.GetItemText));
             var grid = Field<DataGridView>(screen, "_grid");
             Assert.Equal("Sunflower", grid.Rows[0].Cells[1].FormattedValue);
+        }
+
+        [Fact]
+        public void Invoice_form_saves_an_item_with_an_amount_and_no_description_into_the_totals()
+        {
+            var children = _services.Children.GetLookupChildren(true).ToArray();
+            using var form = new InvoiceEditForm(null, children, "INV-000002");
+            form.CreateControl();
+            var items = Field<DataGridView>(form, "itemsGrid");
+            items.Rows[0].Cells[1].Value = "50";
+            items.Rows.Add("Child Care", "100");
+            // The hidden value member names no property under the string stand-in, so the combo
+            // is handed the children's ids.
+            Field<ComboBox>(form, "childCombo").DataSource = children.Select(c => c.ChildId).ToList();
+
+            form.GetType().GetMethod("SaveAndClose", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, null);
+
+            Assert.Equal((DialogResult.OK, 2, 150m, 150m), (form.DialogResult, form.Invoice.Items.Count, form.Invoice.Subtotal, form.Invoice.TotalAmount));
         }
 
         [Fact]

@@ -215,7 +215,7 @@ WHERE ChildId = @ChildId;";
             var existsSql = "SELECT COUNT(1) FROM GuardianInfo WHERE ChildId = @ChildId;";
             // The existence check must use the same transaction; the connection has an open
             // transaction and a command without it would not run on it.
-            var update = new SQLiteCommand(existsSql, connection, transaction);
+            using var update = new SQLiteCommand(existsSql, connection, transaction);
             update.Parameters.Add(new SQLiteParameter("@ChildId", childId));
             var exists = Convert.ToInt32(update.ExecuteScalar()) > 0;
 
@@ -252,7 +252,7 @@ VALUES (@ChildId, @GuardianName, @PhonePrimary, @PhoneAlternate, @Address, @Rela
         {
             contact = contact ?? new DayCareRecordingPelviTor.Models.EmergencyContactRecord();
             const string existsSql = "SELECT COUNT(1) FROM EmergencyContacts WHERE ChildId = @ChildId;";
-            var update = new SQLiteCommand(existsSql, connection, transaction);
+            using var update = new SQLiteCommand(existsSql, connection, transaction);
             update.Parameters.Add(new SQLiteParameter("@ChildId", childId));
             var exists = Convert.ToInt32(update.ExecuteScalar()) > 0;
 

@@ -168,12 +168,17 @@ CREATE INDEX IF NOT EXISTS IX_Invoices_Period ON Invoices(BillingPeriodFrom, Bil
         }
 
         /// <summary>
-        /// The caller owns the returned open connection and must dispose it.
+        /// The caller owns the returned open connection and must dispose it. SQLite keeps
+        /// foreign_keys per connection, so each one turns it on for the ON DELETE CASCADE rules.
         /// </summary>
         public SQLiteConnection OpenConnection()
         {
             var connection = new SQLiteConnection(_connectionString);
             connection.Open();
+            using (var pragma = new SQLiteCommand("PRAGMA foreign_keys = ON;", connection))
+            {
+                pragma.ExecuteNonQuery();
+            }
             return connection;
         }
 

@@ -29,7 +29,7 @@ namespace DayCareRecordingPelviTor.Forms
             // child not yet stored.
             _profile = profile ?? new ChildProfile();
 
-            Text = Profile.Child.ChildId == 0 ? SystemText.Get("ErrorTitle") : SystemText.Get("ErrorTitle");
+            Text = Profile.Child.ChildId == 0 ? SystemText.Get("AddChild") : SystemText.Get("EditChild");
             StartPosition = FormStartPosition.CenterParent;
             Width = 760;
             Height = 700;
@@ -180,11 +180,11 @@ namespace DayCareRecordingPelviTor.Forms
 
         private static void CreateField(TableLayoutPanel layout, string labelText, Control inputControl, int rowIndex)
         {
-            // Row styles are added until rowIndex has one, each row 38 px high, so rows can be
-            // placed by index in any order.
+            // Row styles are added until rowIndex has one, each row 38 px high or as high as a taller
+            // input, so rows can be placed by index in any order.
             while (layout.RowStyles.Count <= rowIndex)
             {
-                layout.RowStyles.Add(new RowStyle(SizeType.Absolute, 38F));
+                layout.RowStyles.Add(new RowStyle(SizeType.Absolute, Math.Max(38F, inputControl.Height + inputControl.Margin.Vertical)));
             }
 
             Label label = new Label { Text = labelText, Dock = DockStyle.Fill, TextAlign = ContentAlignment.MiddleLeft };

@@ -54,9 +54,9 @@ namespace DayCareRecordingPelviTor.Forms
             itemsGrid = new DataGridView { Dock = DockStyle.Fill, Height = 220, AllowUserToAddRows = true, AllowUserToDeleteRows = true, AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill, ScrollBars = ScrollBars.Both };
             itemsGrid.Columns.Add(a.j.엄엇(), a.j.엄엇());
             itemsGrid.Columns.Add(a.j.엄엠(), a.j.엄엠());
-            // Totals update only when a cell edit is committed, not on every keystroke within a
-            // cell.
-            itemsGrid.CellEndEdit += (sender, e) => RecalculateTotals();
+            // Totals update when a cell edit is committed or a row is removed, not on every
+            // keystroke within a cell.
+            itemsGrid.CellEndEdit += (sender, e) => RecalculateTotals(); itemsGrid.RowsRemoved += (sender, e) => RecalculateTotals();
             AddRow(grid, a.j.엄엵(), itemsGrid, 4, 220);
             // Discount and late fee start from the same formatted default that LoadData overwrites
             // with the invoice's values.
@@ -135,9 +135,9 @@ namespace DayCareRecordingPelviTor.Forms
             foreach (DataGridViewRow row in itemsGrid.Rows)
             {
                 if (row.IsNewRow) continue; var description = Convert.ToString(row.Cells[0].Value); var amount = Convert.ToString(row.Cells[1].Value);
-                // Rows with a blank description are dropped even if they hold an amount, so the
-                // saved subtotal can be lower than the one shown.
-                if (string.IsNullOrWhiteSpace(description)) continue; invoice.Items.Add(new InvoiceItemRecord { Description = description.Trim(), Amount = ParseDecimal(amount) });
+                // Only rows with neither a description nor an amount are dropped, so the saved
+                // subtotal matches the one shown.
+                if (string.IsNullOrWhiteSpace(description) && string.IsNullOrWhiteSpace(amount)) continue; invoice.Items.Add(new InvoiceItemRecord { Description = description.Trim(), Amount = ParseDecimal(amount) });
             }
             // The total is recomputed from the saved items; for example items 100 and 50, discount
             // 10 and late fee 5 give 150 - 10 + 5 = 145.
@@ -146,8 +146,7 @@ namespace DayCareRecordingPelviTor.Forms
 
         private void RecalculateTotals()
         {
-            // Unlike the save, this counts every committed row, including ones with no
-            // description.
+            // Like the save, this counts every committed row, including ones with no description.
             decimal subtotal = 0m; foreach (DataGridViewRow row in itemsGrid.Rows) if (!row.IsNewRow) subtotal += ParseDecimal(Convert.ToString(row.Cells[1].Value));
             decimal total = subtotal - ParseDecimal(discountBox.Text) + ParseDecimal(lateFeeBox.Text);
             subtotalLabel.Text = subtotal.ToString(a.j.엄얹()); totalLabel.Text = total.ToString(a.j.엄얹());

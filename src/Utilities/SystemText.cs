@@ -10,10 +10,12 @@ namespace DayCareRecordingPelviTor.Utilities
         private static readonly Dictionary<string, string> Texts = new Dictionary<string, string>
         {
             { "Active", "Active" },
+            { "AddChild", "Add Child" },
             { "Cancel", "Cancel" },
             { "ChildName", "Child Name" },
             { "ClassroomGroup", "Classroom Group" },
             { "DateOfBirthOptional", "Date of Birth (optional)" },
+            { "EditChild", "Edit Child" },
             { "ErrorTitle", "Error" },
             { "Guardian", "Guardian" },
             { "InvalidInput", "Invalid input." },

@@ -155,17 +155,25 @@ namespace DayCareRecordingPelviTor.Forms.Screens
 
             _childCombo.SelectedValue = row.ChildId;
             _statusCombo.SelectedItem = row.Status;
-            // An empty time leaves the picker at its previous value, so a row with no check-in
-            // shows the last child's time until it is changed.
+            // An empty time resets the picker to now, as a new picker starts, so a row with no
+            // check-in never shows or saves the last child's time.
             if (!string.IsNullOrWhiteSpace(row.CheckInTime))
             {
                 // The stored time is taken as a time of day and laid onto today; only the clock
                 // part is used, since the date comes from the date picker.
                 _checkInPicker.Value = DateTime.Today.Add(TimeSpan.Parse(row.CheckInTime));
             }
+            else
+            {
+                _checkInPicker.Value = DateTime.Now;
+            }
             if (!string.IsNullOrWhiteSpace(row.CheckOutTime))
             {
                 _checkOutPicker.Value = DateTime.Today.Add(TimeSpan.Parse(row.CheckOutTime));
+            }
+            else
+            {
+                _checkOutPicker.Value = DateTime.Now;
             }
             _notesText.Text = row.Notes;
             this.LoadDailyNotes();

@@ -29,8 +29,8 @@ namespace DayCareRecordingPelviTor.Forms.Screens
             _centreNameTextBox = AddTextRow(layout, "Centre Name", 0);
             _centreAddressTextBox = AddMultilineRow(layout, "Centre Address", 1);
             _phoneTextBox = AddTextRow(layout, "Phone", 2);
-            _emailTextBox = AddMultilineRow(layout, "Email", 3);
-            _paymentNotesTextBox = AddTextRow(layout, "Payment Notes", 4);
+            _emailTextBox = AddTextRow(layout, "Email", 3);
+            _paymentNotesTextBox = AddMultilineRow(layout, "Payment Notes", 4);
             _invoiceFooterTextBox = AddTextRow(layout, "Invoice Footer", 5);
             _licenseNotesTextBox = AddTextRow(layout, "License Notes", 6);
             var saveButton = new Button { Text = "Save Settings", Width = 120 };
@@ -83,11 +83,11 @@ namespace DayCareRecordingPelviTor.Forms.Screens
         }
         private static void Add(TableLayoutPanel layout, string label, Control control, int row)
         {
-            // Row styles are padded up to the requested row at a fixed height of 42; multiline
-            // boxes taller than that depend on how the layout handles the absolute row height.
+            // Row styles are padded up to the requested row at a height of 42, or the control's
+            // own height where a multiline box is taller.
             while (layout.RowStyles.Count <= row)
             {
-                layout.RowStyles.Add(new RowStyle(SizeType.Absolute, 42));
+                layout.RowStyles.Add(new RowStyle(SizeType.Absolute, Math.Max(42, control.Height + control.Margin.Vertical)));
             }
 
             layout.Controls.Add(new Label { Text = label, Dock = DockStyle.Fill, TextAlign = System.Drawing.ContentAlignment.MiddleLeft }, 0, row);
